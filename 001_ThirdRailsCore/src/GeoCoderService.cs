@@ -10,7 +10,7 @@ public class GeoCoderService
     /// Nominatim search and reverse endpoints are both appended to this base, so it must keep its
     /// trailing slash.
     /// </summary>
-    private const string BaseUrl = "https://nominatim.openstreetmap.org/";
+    private readonly string BaseUrl = "https://nominatim.openstreetmap.org/";
     private readonly HttpClient _httpClient;
 
     public GeoCoderService()
@@ -19,6 +19,14 @@ public class GeoCoderService
         // Nominatim usage policy requires an identifying User-Agent; requests without one may be
         // refused.
         _httpClient.DefaultRequestHeaders.Add("User-Agent", "YourApp/1.0 (your-email@example.com)");
+    }
+
+    /// <summary>
+    /// Uses another Nominatim server, such as one on this machine; the base keeps its trailing slash.
+    /// </summary>
+    public GeoCoderService(string baseUrl) : this()
+    {
+        BaseUrl = baseUrl;
     }
 
     /// <summary>

@@ -21,8 +21,8 @@ namespace ThirdRailsCore.Classes
         public static string HasInappropiateWords(string text)
         {
             Regex regex = new Regex(_inapropiateWordParts);
-            // This returns the text of the capture collection itself, not the matched word.
-            return regex.Match(text).Captures.ToString();
+            // The first matched word, or an empty string when there is none.
+            return regex.Match(text).Value;
         }
     }
 }

@@ -198,7 +198,7 @@ namespace ThirdRailsLogbook.Classes
         {
             using (var db = new LiteDB.LiteDatabase(_fileName))
             {
-                return db.Engine.Info();
+                return db.GetCollection("$database").FindAll().First();
             }
         }
 
@@ -209,7 +209,7 @@ namespace ThirdRailsLogbook.Classes
         {
             using (var db = new LiteDB.LiteDatabase(_fileName))
             {
-                db.Shrink();
+                db.Rebuild();
             }
         }
 
@@ -256,7 +256,8 @@ namespace ThirdRailsLogbook.Classes
                 }
                 else
                 {
-                    LiteDB.Query query = LiteDB.Query.And(LiteDB.Query.All("Date", LiteDB.Query.Descending), LiteDB.Query.EQ("Driver", driver));
+                    LiteDB.Query query = LiteDB.Query.All("Date", LiteDB.Query.Descending);
+                    query.Where.Add(LiteDB.Query.EQ("Driver", driver));
                     activities.EnsureIndex("Driver");
                     // Skip and take are applied before this sort, so only the returned page is put
                     // in date order.
@@ -278,7 +279,7 @@ namespace ThirdRailsLogbook.Classes
                 activities.EnsureIndex("Date");
                 activities.EnsureIndex("Driver");
 
-                List<LiteDB.Query> driversQuery = new List<LiteDB.Query>();
+                List<LiteDB.BsonExpression> driversQuery = new List<LiteDB.BsonExpression>();
                 foreach (string driver in following)
                 {
                     driversQuery.Add(LiteDB.Query.EQ("Driver", driver));
@@ -290,7 +291,7 @@ namespace ThirdRailsLogbook.Classes
                     return new List<Activity>();
                 }
 
-                LiteDB.Query q;
+                LiteDB.BsonExpression q;
                 // Or needs more than one query, so a single driver query is used directly.
                 if (driversQuery.Count > 1)
                 {
@@ -301,7 +302,8 @@ namespace ThirdRailsLogbook.Classes
                     q = driversQuery[0];
                 }
 
-                LiteDB.Query query = LiteDB.Query.And(LiteDB.Query.All("Date", LiteDB.Query.Descending), q);
+                LiteDB.Query query = LiteDB.Query.All("Date", LiteDB.Query.Descending);
+                query.Where.Add(q);
                 return activities.Find(query, skip, take).OrderByDescending(n => n.Date).ToList();
             }
         }

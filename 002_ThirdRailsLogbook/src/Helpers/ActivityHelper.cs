@@ -39,7 +39,7 @@ namespace ThirdRailsLogbook.Helpers
             List<TimeTableRow> timeTable = GetTimetable(broadCastInfo);
             if (timeTable.Count > 0)
             {
-                activity.ActivityType = broadCastInfo.RealDriveType == ThirdRailsCore.Enums.RealDriveType.NotSet ? ActivityType.Passenger : ActivityType.RealDrive;
+                activity.ActivityType = broadCastInfo.RealDriveType == ThirdRailsCore.Enums.RealDriveType.None ? ActivityType.Passenger : ActivityType.RealDrive;
             }
             else
             {

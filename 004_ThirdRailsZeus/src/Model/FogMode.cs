@@ -1,0 +1,12 @@
+namespace ThirdRailsZeus.Model
+{
+    /// <summary>
+    /// How much fog an anchor brings.
+    /// </summary>
+    public enum FogMode
+    {
+        NoFog,
+        LightFog,
+        HeavyFog
+    }
+}

@@ -1,0 +1,12 @@
+namespace ThirdRailsZeus.Playback
+{
+    /// <summary>
+    /// Severity of a Zeus log entry.
+    /// </summary>
+    public enum ZeusLogLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+}
