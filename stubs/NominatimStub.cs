@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace ThirdRailsStubs
@@ -35,14 +36,14 @@ namespace ThirdRailsStubs
                 }
 
                 var found = _places.Where(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase) && (n.IsStation || !stationOnly));
-                Answer(context, 200, new JArray(found.Take(int.Parse(query["limit"] ?? "10")).Select(ToJson)).ToString());
+                Answer(context, 200, new JArray(found.Take(int.Parse(query["limit"] ?? "10")).Select(ToJson)).ToString(Formatting.None));
             }
             else if (context.Request.Url.AbsolutePath == "/reverse")
             {
                 double lat = double.Parse(query["lat"], CultureInfo.InvariantCulture);
                 double lon = double.Parse(query["lon"], CultureInfo.InvariantCulture);
                 StubPlace nearest = _places.OrderBy(n => n.MetresTo(lat, lon)).FirstOrDefault();
-                Answer(context, 200, nearest == null ? "{\"error\":\"Unable to geocode\"}" : ToJson(nearest).ToString());
+                Answer(context, 200, nearest == null ? "{\"error\":\"Unable to geocode\"}" : ToJson(nearest).ToString(Formatting.None));
             }
             else
             {

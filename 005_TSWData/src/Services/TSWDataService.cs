@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace TSWData.Services
@@ -62,7 +63,9 @@ namespace TSWData.Services
                         return null;
                     }
 
-                    JToken localTime = JObject.Parse(await response.Content.ReadAsStringAsync())["Values"]?["LocalTimeISO8601"];
+                    // The time is kept as the simulator wrote it, not parsed into a local date format.
+                    var settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+                    JToken localTime = JsonConvert.DeserializeObject<JObject>(await response.Content.ReadAsStringAsync(), settings)["Values"]?["LocalTimeISO8601"];
                     return localTime == null ? null : new TimeOfDay { LocalTimeISO8601 = localTime.ToString() };
                 }
             }
