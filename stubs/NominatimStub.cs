@@ -1,5 +1,5 @@
 // Stand-in for the Nominatim geocoding server, which can't be reached here. It searches and
-// reverse-geocodes over the places given to it, answering in Nominatim's JSON form.
+// reverse-geocodes over the few stations and towns listed here, answering in Nominatim's JSON form.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,11 +16,20 @@ namespace ThirdRailsStubs
     public class NominatimStub : LoopbackHttpServer
     {
         private const string StationSuffix = " railway:station";
-        private readonly List<StubPlace> _places;
-
-        public NominatimStub(int port, List<StubPlace> places) : base(port)
+        private static readonly List<StubPlace> Places = new List<StubPlace>
         {
-            _places = places;
+            new StubPlace("London Paddington, Praed Street, London, England, United Kingdom", 51.5166, -0.1770, true),
+            new StubPlace("Reading, Station Hill, Reading, England, United Kingdom", 51.4588, -0.9718, true),
+            new StubPlace("Swindon, Station Road, Swindon, England, United Kingdom", 51.5655, -1.7855, true),
+            new StubPlace("Chippenham, Cocklebury Road, Chippenham, England, United Kingdom", 51.4623, -2.1153, true),
+            new StubPlace("Bath Spa, Dorchester Street, Bath, England, United Kingdom", 51.3776, -2.3571, true),
+            new StubPlace("Swindon, Wiltshire, England, United Kingdom", 51.5584, -1.7812, false),
+            new StubPlace("Didcot, Oxfordshire, England, United Kingdom", 51.6080, -1.2448, false),
+            new StubPlace("Bath, Bath and North East Somerset, England, United Kingdom", 51.3813, -2.3590, false)
+        };
+
+        public NominatimStub(int port) : base(port)
+        {
         }
 
         protected override void Handle(HttpListenerContext context, string body)
@@ -35,15 +44,14 @@ namespace ThirdRailsStubs
                     name = name.Substring(0, name.Length - StationSuffix.Length);
                 }
 
-                var found = _places.Where(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase) && (n.IsStation || !stationOnly));
+                var found = Places.Where(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase) && (n.IsStation || !stationOnly));
                 Answer(context, 200, new JArray(found.Take(int.Parse(query["limit"] ?? "10")).Select(ToJson)).ToString(Formatting.None));
             }
             else if (context.Request.Url.AbsolutePath == "/reverse")
             {
                 double lat = double.Parse(query["lat"], CultureInfo.InvariantCulture);
                 double lon = double.Parse(query["lon"], CultureInfo.InvariantCulture);
-                StubPlace nearest = _places.OrderBy(n => n.MetresTo(lat, lon)).FirstOrDefault();
-                Answer(context, 200, nearest == null ? "{\"error\":\"Unable to geocode\"}" : ToJson(nearest).ToString(Formatting.None));
+                Answer(context, 200, ToJson(Places.OrderBy(n => n.MetresTo(lat, lon)).First()).ToString(Formatting.None));
             }
             else
             {
@@ -57,7 +65,7 @@ namespace ThirdRailsStubs
             {
                 ["lat"] = place.Lat.ToString(CultureInfo.InvariantCulture),
                 ["lon"] = place.Lon.ToString(CultureInfo.InvariantCulture),
-                ["display_name"] = place.Name
+                ["display_name"] = place.DisplayName
             };
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the live radar web service, which can't be reached here. It takes the radar's
-// POSTs, refuses those without an APIKey header, and keeps what was sent so it can be read back.
+// five POSTs, refuses those without an APIKey header, and keeps what was sent so it can be read back.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -8,55 +8,39 @@ using Newtonsoft.Json.Linq;
 namespace ThirdRailsStubs
 {
     /// <summary>
-    /// Keeps the latest broadcast info and POIs per ID, the positions sent, and the stations by key.
-    /// DeletePoints removes the positions of an ID.
+    /// Answers 401 without an APIKey and 404 on any other path; keeps each request taken as
+    /// { Path, ApiKey, Body }.
     /// </summary>
     public class RadarServerStub : LoopbackHttpServer
     {
+        private static readonly string[] Paths =
+        {
+            "/api/radar/PostBroadcastInfo", "/api/radar/PostPois", "/api/radar/PostLocation", "/api/radar/PostStations", "/api/radar/DeletePoints"
+        };
+
         public RadarServerStub(int port) : base(port)
         {
         }
 
-        public Dictionary<string, JToken> BroadcastInfos { get; } = new Dictionary<string, JToken>();
-        public Dictionary<string, JToken> Pois { get; } = new Dictionary<string, JToken>();
-        public List<JToken> Positions { get; } = new List<JToken>();
-        public Dictionary<string, JToken> Stations { get; } = new Dictionary<string, JToken>();
-        public string LastApiKey { get; private set; }
+        public List<JObject> Received { get; } = new List<JObject>();
 
         protected override void Handle(HttpListenerContext context, string body)
         {
             string apiKey = context.Request.Headers["APIKey"];
+            string path = context.Request.Url.AbsolutePath;
             if (string.IsNullOrEmpty(apiKey))
             {
                 Answer(context, 401, "{}");
-                return;
             }
-
-            LastApiKey = apiKey;
-            JToken content = JToken.Parse(body);
-            switch (context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath)
+            else if (context.Request.HttpMethod != "POST" || !Paths.Contains(path))
             {
-                case "POST /api/radar/PostBroadcastInfo":
-                    BroadcastInfos[(string)content["ID"]] = content;
-                    break;
-                case "POST /api/radar/PostPois":
-                    Pois[(string)content["ID"]] = content;
-                    break;
-                case "POST /api/radar/PostLocation":
-                    Positions.Add(content);
-                    break;
-                case "POST /api/radar/PostStations":
-                    content.ToList().ForEach(n => Stations[(string)n["Key"]] = n);
-                    break;
-                case "POST /api/radar/DeletePoints":
-                    Positions.RemoveAll(n => (string)n["ID"] == (string)content["ID"]);
-                    break;
-                default:
-                    Answer(context, 404, "{}");
-                    return;
+                Answer(context, 404, "{}");
             }
-
-            Answer(context, 200, "{}");
+            else
+            {
+                Received.Add(new JObject { ["Path"] = path, ["ApiKey"] = apiKey, ["Body"] = JToken.Parse(body) });
+                Answer(context, 200, "{}");
+            }
         }
     }
 }

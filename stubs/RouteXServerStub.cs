@@ -1,6 +1,5 @@
-// Stand-in for the ride upload web service, which can't be reached here. It stores each ride it
-// is sent and detects, among the stations given to it, those that the ride passes.
-using System.Collections.Generic;
+// Stand-in for the ride upload web service, which can't be reached here. It works out its answer
+// from the ride it is sent: the stops in the track and the segments between them.
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
@@ -8,38 +7,38 @@ using Newtonsoft.Json.Linq;
 namespace ThirdRailsStubs
 {
     /// <summary>
-    /// A station counts as detected when a track point lies within 200 m of it; each pair of
-    /// consecutive stations makes a segment.
+    /// A run of consecutive points whose Speed is 0 counts as one stop; each pair of consecutive
+    /// stops makes a segment. A ride without points answers 400.
     /// </summary>
     public class RouteXServerStub : LoopbackHttpServer
     {
-        private const double StationRadiusMetres = 200;
-        private readonly List<StubPlace> _stations;
+        private int _lastRideTrackId;
 
-        public RouteXServerStub(int port, List<StubPlace> stations) : base(port)
+        public RouteXServerStub(int port) : base(port)
         {
-            _stations = stations;
         }
-
-        public List<JToken> Rides { get; } = new List<JToken>();
 
         protected override void Handle(HttpListenerContext context, string body)
         {
-            if (context.Request.HttpMethod != "POST")
+            JArray points = context.Request.HttpMethod == "POST" ? JToken.Parse(body)["Points"] as JArray : null;
+            if (points == null || points.Count == 0)
             {
-                Answer(context, 405, "{}");
+                Answer(context, 400, "{\"error\":\"A ride needs points\"}");
                 return;
             }
 
-            JToken ride = JToken.Parse(body);
-            Rides.Add(ride);
-            int detected = _stations.Count(s => ride["Points"].Any(p => s.MetresTo((double)p["Lat"], (double)p["Lon"]) <= StationRadiusMetres));
+            int stops = points.Where((point, index) => IsStopped(point) && (index == 0 || !IsStopped(points[index - 1]))).Count();
             Answer(context, 200, new JObject
             {
-                ["RideTrackId"] = Rides.Count,
-                ["StationsDetected"] = detected,
-                ["SegmentsCreated"] = System.Math.Max(0, detected - 1)
+                ["RideTrackId"] = ++_lastRideTrackId,
+                ["StationsDetected"] = stops,
+                ["SegmentsCreated"] = System.Math.Max(0, stops - 1)
             }.ToString());
+        }
+
+        private static bool IsStopped(JToken point)
+        {
+            return (double?)point["Speed"] == 0;
         }
     }
 }

@@ -1,23 +1,26 @@
-// Stand-in data: a named place that the geocoding and ride upload stand-ins know.
+// Stand-in data: a place that the geocoding stand-in knows.
 namespace ThirdRailsStubs
 {
     /// <summary>
-    /// A named point, which is a railway station or another place.
+    /// A point with Nominatim's display name; its first part, before the first comma, is the name
+    /// searched for. It is a railway station or another place.
     /// </summary>
     public class StubPlace
     {
-        public StubPlace(string name, double lat, double lon, bool isStation)
+        public StubPlace(string displayName, double lat, double lon, bool isStation)
         {
-            Name = name;
+            DisplayName = displayName;
             Lat = lat;
             Lon = lon;
             IsStation = isStation;
         }
 
-        public string Name { get; }
+        public string DisplayName { get; }
         public double Lat { get; }
         public double Lon { get; }
         public bool IsStation { get; }
+
+        public string Name => DisplayName.Split(',')[0];
 
         /// <summary>
         /// Great-circle distance in metres.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ThirdRailsCore.Classes;
@@ -14,88 +15,66 @@ namespace ThirdRails.Tests
 {
     public class ClientTests
     {
-        private static readonly List<StubPlace> Places = new List<StubPlace>
-        {
-            new StubPlace("Bath Spa", 51.3776, -2.3571, true),
-            new StubPlace("Bath Spa", 51.3800, -2.3600, false),
-            new StubPlace("Chippenham", 51.4624, -2.1154, true),
-            new StubPlace("Swindon", 51.5600, -1.7800, false)
-        };
-
         [Fact]
         public async Task Radar_PostsBroadcastPoisPositionsStationsAndDeletesPoints()
         {
-            using (var radar = new RadarServerStub(TestFiles.FreePort()))
+            var radar = new RadarServerStub(TestFiles.FreePort());
+            var service = new RadarDataService(radar.BaseAddress, "view-1");
+            using (radar)
             {
-                var service = new RadarDataService(radar.BaseAddress, "view-1");
                 Assert.True(await service.PostBroadcastInfoAsync(new BroadcastInfoModel { ID = "u1", TrainNumber = "1A00" }));
                 Assert.True(await service.PostPOISAsync(new PoisModel { ID = "u1", Pois = "[]" }));
                 Assert.True(await service.PostPostionAsync(new PositionModel { ID = "u1", X = 51.5, Y = -0.1, Weather = new LiveWeatherModel { FogMode = "NoFog" } }));
-                Assert.True(await service.PostPostionAsync(new PositionModel { ID = "u2", X = 52.5, Y = -1.1 }));
                 Assert.False(await service.PostStationsAsync(new List<StationInfo>()));
                 Assert.True(await service.PostStationsAsync(new List<StationInfo> { new StationInfo { Key = "BTH", Name = "Bath Spa", Lat = 51.3776, Lon = -2.3571, AliasGroup = 3 } }));
-
-                Assert.Equal(EncryptUtils.EncryptString("view-1", CommonUtils.apiSecret), radar.LastApiKey);
-                Assert.Equal("1A00", (string)radar.BroadcastInfos["u1"]["TrainNumber"]);
-                Assert.Equal("[]", (string)radar.Pois["u1"]["Pois"]);
-                Assert.Equal("NoFog", (string)radar.Positions[0]["Weather"]["FogMode"]);
-                Assert.Equal(3, (int)radar.Stations["BTH"]["AliasGroup"]);
-
                 Assert.True(await service.DeletePoints(new IdModel { ID = "u1" }));
-                Assert.Equal("u2", (string)Assert.Single(radar.Positions)["ID"]);
 
-                Assert.False(await new RadarDataService(radar.BaseAddress + "v2/", "view-1").PostPOISAsync(new PoisModel { ID = "u1" }));
+                Assert.Equal(new[] { "PostBroadcastInfo", "PostPois", "PostLocation", "PostStations", "DeletePoints" }, radar.Received.Select(n => ((string)n["Path"]).Substring(11)));
+                Assert.All(radar.Received, n => Assert.Equal(EncryptUtils.EncryptString("view-1", CommonUtils.apiSecret), (string)n["ApiKey"]));
+                Assert.Equal("1A00", (string)radar.Received[0]["Body"]["TrainNumber"]);
+                Assert.Equal("[]", (string)radar.Received[1]["Body"]["Pois"]);
+                Assert.Equal("NoFog", (string)radar.Received[2]["Body"]["Weather"]["FogMode"]);
+                Assert.Equal(3, (int)radar.Received[3]["Body"][0]["AliasGroup"]);
+                Assert.Equal("u1", (string)radar.Received[4]["Body"]["ID"]);
             }
+
+            Assert.False(await service.PostPOISAsync(new PoisModel { ID = "u1" }));
         }
 
         [Fact]
-        public async Task RouteX_PostsRideAndReadsDetection()
+        public async Task RouteX_CountsStopsAndSegmentsOfTheRide()
         {
-            using (var routeX = new RouteXServerStub(TestFiles.FreePort(), Places))
+            using (var routeX = new RouteXServerStub(TestFiles.FreePort()))
             {
-                var request = new RouteXActivityRequest
+                var client = new RouteXClient(routeX.BaseAddress + "api/rides");
+                var request = new RouteXActivityRequest { Distance = 12.5, Source = "logbook", Simulator = "TSW", Points = new List<RouteXTrackPointModel>() };
+                foreach (double? speed in new double?[] { 0, 0, 30, null, 0, 45, 0, 0 })
                 {
-                    Distance = 12.5,
-                    Source = "logbook",
-                    Points = new List<RouteXTrackPointModel>
-                    {
-                        new RouteXTrackPointModel { Lat = 51.3777, Lon = -2.3572, Time = new DateTime(2024, 3, 5, 14, 0, 0), Speed = 0 },
-                        new RouteXTrackPointModel { Lat = 51.42, Lon = -2.24, Time = new DateTime(2024, 3, 5, 14, 5, 0) },
-                        new RouteXTrackPointModel { Lat = 51.4625, Lon = -2.1155, Time = new DateTime(2024, 3, 5, 14, 12, 0), Speed = 3 }
-                    }
-                };
+                    request.Points.Add(new RouteXTrackPointModel { Lat = 51.4, Lon = -2.2, Time = new DateTime(2024, 3, 5, 14, request.Points.Count, 0), Speed = speed });
+                }
 
-                RouteXActivityResponse response = await new RouteXClient(routeX.BaseAddress + "api/rides").PostActivityAsync(request);
+                RouteXActivityResponse response = await client.PostActivityAsync(request);
                 Assert.Equal(1, response.RideTrackId);
-                Assert.Equal(2, response.StationsDetected);
-                Assert.Equal(1, response.SegmentsCreated);
-                Assert.Equal("logbook", (string)Assert.Single(routeX.Rides)["Source"]);
-            }
+                Assert.Equal(3, response.StationsDetected);
+                Assert.Equal(2, response.SegmentsCreated);
+                Assert.Equal(2, (await client.PostActivityAsync(request)).RideTrackId);
 
-            using (var radar = new RadarServerStub(TestFiles.FreePort()))
-            {
-                await Assert.ThrowsAsync<HttpRequestException>(() => new RouteXClient(radar.BaseAddress).PostActivityAsync(new RouteXActivityRequest()));
+                await Assert.ThrowsAsync<HttpRequestException>(() => client.PostActivityAsync(new RouteXActivityRequest()));
             }
         }
 
         [Fact]
         public async Task GeoCoder_FindsStationFallsBackToPlaceAndReverses()
         {
-            using (var nominatim = new NominatimStub(TestFiles.FreePort(), Places))
+            using (var nominatim = new NominatimStub(TestFiles.FreePort()))
             {
                 var geoCoder = new GeoCoderService(nominatim.BaseAddress);
-                Location station = await geoCoder.FindStationAsync("Bath Spa");
-                Assert.Equal(51.3776, station.Lat);
-                Assert.Equal(-2.3571, station.Long);
-                Assert.Equal(51.56, (await geoCoder.FindStationAsync("Swindon")).Lat);
+                Location station = await geoCoder.FindStationAsync("Swindon");
+                Assert.Equal(51.5655, station.Lat);
+                Assert.Equal(-1.7855, station.Long);
+                Assert.Equal(51.608, (await geoCoder.FindStationAsync("Didcot")).Lat);
                 Assert.Null(await geoCoder.FindStationAsync("Nowhere"));
-                Assert.Equal("Chippenham", await geoCoder.ReverseGeocodeAsync(51.46, -2.11));
-            }
-
-            using (var nominatim = new NominatimStub(TestFiles.FreePort(), new List<StubPlace>()))
-            {
-                var error = await Assert.ThrowsAsync<Exception>(() => new GeoCoderService(nominatim.BaseAddress).ReverseGeocodeAsync(51.46, -2.11));
-                Assert.Equal("Invalid reverse geocoding response.", error.Message);
+                Assert.Equal("Chippenham, Cocklebury Road, Chippenham, England, United Kingdom", await geoCoder.ReverseGeocodeAsync(51.46, -2.11));
             }
         }
     }

@@ -239,7 +239,7 @@ namespace ThirdRails.Tests
             Assert.Equal(0, ranking.Users[0].Distance);
 
             ranking.UpdateStats(new WebUser { Guid = "g2", Username = "ben" }, 3, true);
-            Assert.Equal(-1, ranking.Users[1].Rides);
+            Assert.Equal(0, ranking.Users[1].Rides);
             Assert.Equal("ben", ranking.Users[1].Username);
         }
 

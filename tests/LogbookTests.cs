@@ -82,7 +82,7 @@ namespace ThirdRails.Tests
             Add("ben", now.AddDays(-2), "Kent");
             Add("anna", now.AddDays(-3), "Bath");
             Add("carl", now.AddDays(-10));
-            Add("anna", new DateTime(2020, 12, 31, 23, 59, 59));
+            Add("anna", new DateTime(2020, 12, 31, 23, 59, 59, 500));
             Add("anna", new DateTime(2021, 1, 1));
 
             Assert.Equal(new[] { 1, 2, 3, 4, 6, 5 }, _logbook.GetActivities(0, 10).Select(n => n.Id));
@@ -144,6 +144,11 @@ namespace ThirdRails.Tests
             activity = ActivityHelper.CreateActivity(info, locations);
             Assert.Equal(ActivityType.Passenger, activity.ActivityType);
             Assert.Equal(new[] { "London", "Bath" }, activity.TimeTable.Select(n => n.Destination));
+
+            File.WriteAllText(info.TimeTableFilePath, "not a timetable");
+            activity = ActivityHelper.CreateActivity(info, locations);
+            Assert.Equal(ActivityType.NotSet, activity.ActivityType);
+            Assert.Empty(activity.TimeTable);
 
             info.LiveTimeTable = new List<TimeTableRow> { new TimeTableRow { Destination = "Reading" } };
             info.RealDriveType = RealDriveType.Realtime;

@@ -13,7 +13,7 @@ namespace ThirdRailsCore.Classes
 
 		/// <summary>
 		/// Users are matched by Guid. A first-time user is added at zero, so a delete for someone
-		/// unseen leaves the distance at 0 and the ride count at -1.
+		/// unseen leaves the distance and the ride count at 0.
 		/// </summary>
 		public void UpdateStats(WebUser webUser, double distance, bool deleted = false)
 		{
@@ -32,13 +32,13 @@ namespace ThirdRailsCore.Classes
 			if (deleted)
 			{
 				user.Distance -= distance;
-				// Distance is clamped at zero, but the ride count has no such floor.
+				// Distance and the ride count are clamped at zero.
 				if (user.Distance < 0)
 				{
 					user.Distance = 0;
 				}
 
-				user.Rides -= 1;
+				user.Rides = System.Math.Max(0, user.Rides - 1);
 			}
 			else
 			{

@@ -380,9 +380,8 @@ namespace ThirdRailsLogbook.Classes
 
                 // Get activities.
                 DateTime startDate = new DateTime(year, 1, 1);
-                // The end time stops at 23:59:59, so entries in the last second of the year, after
-                // that time, are left out.
-                DateTime endDate = new DateTime(year, 12, 31, 23, 59, 59);
+                // The end time is the last tick of the year, so the whole year is held.
+                DateTime endDate = startDate.AddYears(1).AddTicks(-1);
 
                 var results = activities.Find(LiteDB.Query.Between("Date", startDate, endDate), 0, int.MaxValue);
 

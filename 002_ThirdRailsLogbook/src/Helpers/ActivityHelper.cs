@@ -72,9 +72,8 @@ namespace ThirdRailsLogbook.Helpers
                 if (!string.IsNullOrEmpty(broadCastInfo.TimeTableFilePath) && System.IO.File.Exists(broadCastInfo.TimeTableFilePath))
                 {
                     string error = string.Empty;
-                    // If the file does not hold a list of rows, the cast gives null and the method
-                    // returns null, which CreateActivity would then fail on when it reads Count.
-                    timetable = PersistentHelper.OpenObject(broadCastInfo.TimeTableFilePath, ref error) as List<TimeTableRow>;
+                    // If the file does not hold a list of rows or can't be read, the timetable is empty.
+                    timetable = PersistentHelper.OpenObject(broadCastInfo.TimeTableFilePath, ref error) as List<TimeTableRow> ?? new List<TimeTableRow>();
                 }
             }
 
