@@ -57,6 +57,7 @@ namespace ThirdRails.Tests
             Assert.Equal("view-42", EncryptUtils.DecryptString(withPhrase, "other phrase"));
             Assert.Equal("not base64!", EncryptUtils.DecryptString("not base64!"));
             Assert.Equal(string.Empty, EncryptUtils.EncryptString(string.Empty));
+            Assert.Equal("Zürich Hbf – Genève", EncryptUtils.DecryptString(EncryptUtils.EncryptString("Zürich Hbf – Genève")));
         }
 
         private static List<TimeTableRow> ThreeStops()
@@ -121,6 +122,8 @@ namespace ThirdRails.Tests
             Assert.False(TimetableHelper.ValidateTimetable(rows));
             rows[1].Departure = "7:05";
             Assert.False(TimetableHelper.ValidateTimetable(rows));
+            rows[1].Departure = "25:00";
+            Assert.False(TimetableHelper.ValidateTimetable(rows));
 
             rows = ThreeStops();
             rows[1].RealArrival = "08:26";
@@ -144,6 +147,8 @@ namespace ThirdRails.Tests
             Assert.Equal("London//08:00 Reading/08:25/08:27 Swindon/08:50/10:00 Reading/10:23/10:25 London/10:50/",
                 Times(TimetableHelper.AddRetourTimetable(rows, today.AddHours(10))));
             Assert.Equal("London//08:00 Reading/08:25/08:27 Swindon/08:50/", Times(rows));
+            rows[0].Arrival = "07:55";
+            Assert.Equal("London/09:10/09:15", Times(TimetableHelper.RecalculateTimeTable(rows, today.AddHours(9.25)).Take(1)));
 
             List<TimeTableRow> empty = TimetableHelper.CreateEmptyTimetable(new List<string> { "London # 1", " ", "Reading" });
             Assert.Equal(2, empty.Count);
@@ -155,6 +160,9 @@ namespace ThirdRails.Tests
             Assert.Null(TimetableHelper.GetTotalDuration(empty));
 
             rows[2].Arrival = "07:50";
+            Assert.Null(TimetableHelper.GetTotalDuration(rows));
+            rows[0].Departure = "00:00";
+            rows[2].Arrival = null;
             Assert.Null(TimetableHelper.GetTotalDuration(rows));
         }
 
@@ -310,7 +318,7 @@ namespace ThirdRails.Tests
             "<cOwnedEntity><BlueprintID><iBlueprintLibrary-cAbsoluteBlueprintID><BlueprintID d:type=\"cDeltaString\">{0}</BlueprintID></iBlueprintLibrary-cAbsoluteBlueprintID></BlueprintID>"
             + "<Component><Network-cSpawnPointComponent><FriendlyStartName d:type=\"cDeltaString\">{1}</FriendlyStartName><Destination>"
             + "<Network-cSpawnPointDestination d:id=\"11\"><EntityTargetName d:type=\"cDeltaString\">Platform 1</EntityTargetName>"
-            + "<FriendlyName d:type=\"cDeltaString\">Bath Spa</FriendlyName><AlwaysGoVia d:type=\"bool\">0</AlwaysGoVia></Network-cSpawnPointDestination>"
+            + "<FriendlyName d:type=\"cDeltaString\">Bath Spa 🚆</FriendlyName><AlwaysGoVia d:type=\"bool\">0</AlwaysGoVia></Network-cSpawnPointDestination>"
             + "</Destination></Network-cSpawnPointComponent></Component></cOwnedEntity>";
 
         [Fact]
@@ -329,7 +337,7 @@ namespace ThirdRails.Tests
             QDDestination destination = Assert.Single(scenario.Destinations);
             Assert.Equal("11", destination.Id);
             Assert.Equal("Platform 1", destination.Destination);
-            Assert.Equal("Bath Spa", destination.FriendlyName);
+            Assert.Equal("Bath Spa 🚆", destination.FriendlyName);
             Assert.False(destination.Via);
 
             scenario.Destinations.Add(new QDDestination { Destination = "Platform 2", FriendlyName = "Chippenham & Swindon" });
@@ -338,6 +346,7 @@ namespace ThirdRails.Tests
             Assert.Equal(new[] { "11", "-1" }, written.Destinations.Select(n => n.Id));
             Assert.Equal("Chippenham & Swindon", written.Destinations[1].FriendlyName);
             Assert.True(written.Destinations[0].Via);
+            Assert.Equal("Bath Spa 🚆", written.Destinations[0].FriendlyName);
 
             Assert.False(new QDReaderWriter(file).Write(new QDScenario { Name = "Missing" }, out error));
             Assert.Equal("Player Spawn point not found", error);

@@ -26,7 +26,7 @@ namespace ThirdRailsCore.Classes
         {
             using (var provider = GetProvider(Encoding.Default.GetBytes(passPhrase)))
             {
-                var bytesToBeEncrypted = Encoding.ASCII.GetBytes(plainSourceStringToEncrypt);
+                var bytesToBeEncrypted = Encoding.UTF8.GetBytes(plainSourceStringToEncrypt);
 
                 using (var encryptor = provider.CreateEncryptor())
                 {

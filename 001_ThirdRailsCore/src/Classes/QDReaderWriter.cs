@@ -84,7 +84,7 @@ namespace ThirdRailsCore.Classes
 
         private XDocument LoadDocument(string filePath)
         {
-            return XDocument.Parse(Regex.Replace(File.ReadAllText(filePath, Encoding.UTF8), @"[^\u0009\u000A\u000D\u0020-\uD7FF\uE000-\uFFFD\u10000-\u10FFFF]", string.Empty));
+            return XDocument.Parse(Regex.Replace(File.ReadAllText(filePath, Encoding.UTF8), @"[^\u0009\u000A\u000D\u0020-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]", string.Empty));
         }
 
         private void SaveDocument()

@@ -65,7 +65,7 @@ namespace ThirdRailsCore.Helpers
 
         /// <summary>
         /// Accepts only zero-padded "HH:mm", so "7:05" or "07:5" fail; the round trip through HH:mm
-        /// formatting also rejects out-of-range values.
+        /// formatting also rejects out-of-range values such as "25:00".
         /// </summary>
         static bool ValidateTime(string time)
         {
@@ -73,8 +73,14 @@ namespace ThirdRailsCore.Helpers
 
             if (result)
             {
-                result = (CommonUtils.GetDateTimeFromTime(time).ToString("HH:mm") == time);
-
+                try
+                {
+                    result = (CommonUtils.GetDateTimeFromTime(time).ToString("HH:mm") == time);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    result = false;
+                }
             }
 
             return result;
@@ -193,6 +199,10 @@ namespace ThirdRailsCore.Helpers
 
             result.First().Departure = newDepartingTime.ToString("HH:mm");
 
+            if (!string.IsNullOrEmpty(result.First().Arrival))
+            {
+                result.First().Arrival = CommonUtils.GetDateTimeFromTime(result.First().Arrival).Add(shiftSpan).ToString("HH:mm");
+            }
 
             // The first row was set directly above and is skipped so it is not shifted twice;
             // empty cells stay empty.
@@ -409,9 +419,9 @@ namespace ThirdRailsCore.Helpers
             TimeTableRow rowStartTime = rows.FirstOrDefault();
             TimeTableRow rowEndTime = rows.LastOrDefault();
 
-            // Returns null when the first departure is missing, when parsing fails, or when the
-            // result is negative, as it is for a run that passes midnight.
-            if (rowStartTime == null || rowEndTime == null || string.IsNullOrWhiteSpace(rowStartTime.Departure))
+            // Returns null when the first departure or the last arrival is missing, when parsing
+            // fails, or when the result is negative, as it is for a run that passes midnight.
+            if (rowStartTime == null || rowEndTime == null || string.IsNullOrWhiteSpace(rowStartTime.Departure) || string.IsNullOrWhiteSpace(rowEndTime.Arrival))
                 return null;
 
             try

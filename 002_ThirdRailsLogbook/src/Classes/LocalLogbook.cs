@@ -259,8 +259,8 @@ namespace ThirdRailsLogbook.Classes
                     LiteDB.Query query = LiteDB.Query.All("Date", LiteDB.Query.Descending);
                     query.Where.Add(LiteDB.Query.EQ("Driver", driver));
                     activities.EnsureIndex("Driver");
-                    // Skip and take are applied before this sort, so only the returned page is put
-                    // in date order.
+                    // The query sorts all of the driver's activities by date before skip and take,
+                    // so the pages follow one another in date order.
                     result = activities.Find(query, skip, take).OrderByDescending(n => n.Date).ToList();
                 }
             }
