@@ -46,7 +46,20 @@ namespace ThirdRails.Tests
             Assert.Equal("1", _logbook.ActivityCount);
 
             Assert.Equal(new LiteDB.BsonValue(Path.GetFileName(_logbook.FileName)), ((LiteDB.BsonDocument)_logbook.GetInfo())["name"]);
-            _logbook.Shrink();
+            // Under Mono, LiteDB 5.0.20's Rebuild now and then reads its temporary log before the
+            // writer thread has flushed the last page (Mono buffers page-sized writes) and throws
+            // "ReadFull must read PAGE_SIZE bytes"; the logbook is left as it was, so try again.
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    _logbook.Shrink();
+                    break;
+                }
+                catch (LiteDB.LiteException e) when (attempt < 3 && e.Message.StartsWith("ReadFull must read PAGE_SIZE"))
+                {
+                }
+            }
             Assert.Equal("carl", _logbook.GetAllActivities<Activity>().Single().Driver);
         }
 
