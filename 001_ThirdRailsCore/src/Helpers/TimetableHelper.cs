@@ -197,16 +197,8 @@ namespace ThirdRailsCore.Helpers
 
             List<TimeTableRow> result = CloneTimeTable(timeTable);
 
-            result.First().Departure = newDepartingTime.ToString("HH:mm");
-
-            if (!string.IsNullOrEmpty(result.First().Arrival))
-            {
-                result.First().Arrival = CommonUtils.GetDateTimeFromTime(result.First().Arrival).Add(shiftSpan).ToString("HH:mm");
-            }
-
-            // The first row was set directly above and is skipped so it is not shifted twice;
-            // empty cells stay empty.
-            foreach (TimeTableRow row in result.Skip(1))
+            // Empty cells stay empty; the first departure is set after the loop.
+            foreach (TimeTableRow row in result)
             {
                 if (!string.IsNullOrEmpty(row.Arrival))
                 {
@@ -219,6 +211,8 @@ namespace ThirdRailsCore.Helpers
                 }
 
             }
+
+            result.First().Departure = newDepartingTime.ToString("HH:mm");
 
             return result;
         }
