@@ -340,12 +340,12 @@ namespace ThirdRails.Tests
             Assert.Equal("Bath Spa 🚆", destination.FriendlyName);
             Assert.False(destination.Via);
 
-            scenario.Destinations.Add(new QDDestination { Destination = "Platform 2", FriendlyName = "Chippenham & Swindon" });
+            scenario.Destinations.Add(new QDDestination { Destination = "Platform 2", FriendlyName = "Chippenham & Swindon", Via = true });
             Assert.True(new QDReaderWriter(file).Write(scenario, out string error), error);
             QDScenario written = new QDReaderWriter(file).Read().Single();
             Assert.Equal(new[] { "11", "-1" }, written.Destinations.Select(n => n.Id));
             Assert.Equal("Chippenham & Swindon", written.Destinations[1].FriendlyName);
-            Assert.True(written.Destinations[0].Via);
+            Assert.Equal(new[] { false, true }, written.Destinations.Select(n => n.Via));
             Assert.Equal("Bath Spa 🚆", written.Destinations[0].FriendlyName);
 
             Assert.False(new QDReaderWriter(file).Write(new QDScenario { Name = "Missing" }, out error));

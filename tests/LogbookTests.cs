@@ -28,6 +28,7 @@ namespace ThirdRails.Tests
             Assert.Equal(1, activity.Id);
             Assert.Equal("1", _logbook.ActivityCount);
             Assert.False(_logbook.Insert(activity));
+            Assert.Null(_logbook.AddActivity(activity));
 
             activity.Description = "Morning run";
             Assert.True(_logbook.Update(activity));

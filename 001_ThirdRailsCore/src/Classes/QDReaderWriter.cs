@@ -136,7 +136,7 @@ namespace ThirdRailsCore.Classes
                         {
                             id = destination.Id; 
                         }
-                        var newElement = GetElementFromTemplate(id, destination.Destination, destination.FriendlyName);
+                        var newElement = GetElementFromTemplate(id, destination.Destination, destination.FriendlyName, destination.Via);
                         destinationsElement.Add(newElement);
                     }
                     SaveDocument();
@@ -169,13 +169,13 @@ namespace ThirdRailsCore.Classes
             }
         }
 
-        public XElement GetElementFromTemplate(string id, string destination,string friendlyName)
+        public XElement GetElementFromTemplate(string id, string destination,string friendlyName, bool via)
         {
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("<Network-cSpawnPointDestination d:id=\""+id+"\" xmlns:d=\"http://www.kuju.com/TnT/2003/Delta\">\r\n" +
         "<EntityTargetName d:type=\"cDeltaString\">"+SecurityElement.Escape(destination)+"</EntityTargetName>\r\n" +
         "<FriendlyName d:type=\"cDeltaString\">" + SecurityElement.Escape(friendlyName) + "</FriendlyName>\r\n" +
-        "<AlwaysGoVia d:type=\"bool\">1</AlwaysGoVia>\r\n" +
+        "<AlwaysGoVia d:type=\"bool\">" + (via ? "1" : "0") + "</AlwaysGoVia>\r\n" +
         "</Network-cSpawnPointDestination>");
             return XElement.Parse(sb.ToString());
         }

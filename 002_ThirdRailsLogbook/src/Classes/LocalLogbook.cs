@@ -57,11 +57,9 @@ namespace ThirdRailsLogbook.Classes
         /// </summary>
         public Activity AddActivity(Activity activity)
         {
-            // Insert to keep the same active Id
-            Insert(activity);
-            // The same object is returned whether or not the insert worked; the insert result is
-            // not checked.
-            return activity;
+            // Insert to keep the same active Id; null when the insert fails, such as for a duplicate
+            // id, so the activity is never returned as if stored.
+            return Insert(activity) ? activity : null;
         }
 
         /// <summary>
