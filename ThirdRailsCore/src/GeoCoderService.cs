@@ -10,7 +10,7 @@ public class GeoCoderService
     /// Nominatim search and reverse endpoints are both appended to this base, so it must keep its
     /// trailing slash.
     /// </summary>
-    private readonly string BaseUrl = "https://nominatim.openstreetmap.org/";
+    private readonly string _baseUrl = "https://nominatim.openstreetmap.org/";
     private readonly HttpClient _httpClient;
 
     public GeoCoderService()
@@ -26,7 +26,7 @@ public class GeoCoderService
     /// </summary>
     public GeoCoderService(string baseUrl) : this()
     {
-        BaseUrl = baseUrl;
+        _baseUrl = baseUrl;
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ public class GeoCoderService
     private async Task<Location> SearchLocationAsync(string query)
     {
         // The query is escaped so spaces and the colon in "railway:station" survive in the URL.
-        string url = $"{BaseUrl}search" +
+        string url = $"{_baseUrl}search" +
                      $"?q={Uri.EscapeDataString(query)}" +
                      "&format=json" +
                      "&limit=1";  // Limit the result to 1 for simplicity.
@@ -65,8 +65,7 @@ public class GeoCoderService
         // exception.
         if (!string.IsNullOrEmpty(response) && response != "[]")
         {
-            var location = ParseGeocodeResponse(response);
-            return location;
+            return ParseGeocodeResponse(response);
         }
 
         return null;  // No results found.
@@ -76,13 +75,12 @@ public class GeoCoderService
     {
         // Invariant culture keeps the decimal point a dot; a comma-decimal locale would otherwise
         // produce an unreadable coordinate.
-        string url = $"{BaseUrl}reverse?format=json&lat={latitude.ToString(CultureInfo.InvariantCulture)}&lon={longitude.ToString(CultureInfo.InvariantCulture)}";
+        string url = $"{_baseUrl}reverse?format=json&lat={latitude.ToString(CultureInfo.InvariantCulture)}&lon={longitude.ToString(CultureInfo.InvariantCulture)}";
         string response = await _httpClient.GetStringAsync(url);
 
         if (!string.IsNullOrEmpty(response))
         {
-            var address = ParseReverseGeocodeResponse(response);
-            return address;
+            return ParseReverseGeocodeResponse(response);
         }
         // An empty body is treated as not found and throws, unlike forward search which returns
         // null.

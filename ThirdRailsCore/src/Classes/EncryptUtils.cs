@@ -89,21 +89,18 @@ namespace ThirdRailsCore.Classes
 
             result.GenerateIV();
             result.IV = new byte[16];
-            byte[] realKey = GetKey(key, result);
-            result.Key = realKey;
+            result.Key = GetKey(key, result);
             return result;
         }
 
-        private static byte[] GetKey(byte[] suggestedKey, SymmetricAlgorithm p)
+        private static byte[] GetKey(byte[] suggestedKey, SymmetricAlgorithm algorithm)
         {
-            byte[] kRaw = suggestedKey;
-            List<byte> kList = new List<byte>();
-            for (int i = 0; i < p.LegalKeySizes[0].MinSize; i += 8)
+            List<byte> key = new List<byte>();
+            for (int i = 0; i < algorithm.LegalKeySizes[0].MinSize; i += 8)
             {
-                kList.Add(kRaw[(i / 8) % kRaw.Length]);
+                key.Add(suggestedKey[(i / 8) % suggestedKey.Length]);
             }
-            byte[] k = kList.ToArray();
-            return k;
+            return key.ToArray();
         }
     }
 }

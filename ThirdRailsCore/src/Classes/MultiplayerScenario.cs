@@ -98,14 +98,14 @@ namespace ThirdRailsCore.Classes
         private void BackUp()
         {
             var backupFileName = this.ScenarioPropertiesXMLFile + ".3r.bak";
-            var backupFileNameB = this.ScenarioBinFile + ".3r.bak";
+            var binBackupFileName = this.ScenarioBinFile + ".3r.bak";
             if (!File.Exists(backupFileName))
             {
                 File.Copy(this.ScenarioPropertiesXMLFile, backupFileName);
             }
-            if (!File.Exists(backupFileNameB))
+            if (!File.Exists(binBackupFileName))
             {
-                File.Copy(this.ScenarioBinFile, backupFileNameB);
+                File.Copy(this.ScenarioBinFile, binBackupFileName);
             }
         }
 
@@ -123,10 +123,10 @@ namespace ThirdRailsCore.Classes
                 var doc = new XmlDocument();
                 doc.Load(this.ScenarioXMLFile);
 
-                var binCutElement = doc.DocumentElement.SelectNodes("//Record");
-                if (binCutElement.Count > 0)
+                var recordElement = doc.DocumentElement.SelectNodes("//Record");
+                if (recordElement.Count > 0)
                 {
-                    foreach (XmlElement child in binCutElement[0].SelectNodes("cConsist/Driver/cDriver"))
+                    foreach (XmlElement child in recordElement[0].SelectNodes("cConsist/Driver/cDriver"))
                     {
                         SetPlayerDriver(child, newPlayerServicename);
                     }

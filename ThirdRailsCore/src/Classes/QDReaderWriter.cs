@@ -42,9 +42,9 @@ namespace ThirdRailsCore.Classes
             foreach (var ownedEntity in ownedEntities)
             {
                 var blueprints = ownedEntity.Elements("BlueprintID");
-                foreach (var blubeprint in blueprints)
+                foreach (var blueprint in blueprints)
                 {
-                    var path = blubeprint.XPathSelectElement("iBlueprintLibrary-cAbsoluteBlueprintID/BlueprintID").Value.ToUpper();
+                    var path = blueprint.XPathSelectElement("iBlueprintLibrary-cAbsoluteBlueprintID/BlueprintID").Value.ToUpper();
                     if (path == @"RAILNETWORK\MARKERS\PLAYER SPAWN MARKER.XML")
                     {
                         playerSpawnElements.Add(ownedEntity);
@@ -73,7 +73,7 @@ namespace ThirdRailsCore.Classes
                         destination.Id = dest.Attribute(nPref + "id").Value;
                         destination.Destination = dest.XPathSelectElement("EntityTargetName").Value;
                         destination.FriendlyName = dest.XPathSelectElement("FriendlyName ").Value;
-                        destination.Via = dest.XPathSelectElement("AlwaysGoVia").Value == "1" ? true : false;
+                        destination.Via = dest.XPathSelectElement("AlwaysGoVia").Value == "1";
                         qd.AddDestination(destination);
                     }
                     qds.Add(qd);
@@ -101,13 +101,11 @@ namespace ThirdRailsCore.Classes
                 document.Save(twBuffered);
                 twBuffered.Flush();
 
-                string retAsString0 = null;
                 using (var sr = new StreamReader(msBuffer))
                 {
                     msBuffer.Seek(0, SeekOrigin.Begin);
-                    retAsString0 = sr.ReadToEnd();
+                    return sr.ReadToEnd();
                 }
-                return retAsString0;
             }
         }
 

@@ -29,9 +29,7 @@ namespace ThirdRailsCore.Clients
                 response.EnsureSuccessStatusCode();
 
                 var responseBody = await response.Content.ReadAsStringAsync();
-                var responseObject = JsonConvert.DeserializeObject<RouteXActivityResponse>(responseBody);
-
-                return responseObject;
+                return JsonConvert.DeserializeObject<RouteXActivityResponse>(responseBody);
             }
         }
     }

@@ -65,8 +65,7 @@ namespace ThirdRailsCore.Helpers
 
         public static string[] GetLiterals<T>()
         {
-            string[] names = Enum.GetNames(typeof(T));            
-            return names;
+            return Enum.GetNames(typeof(T));
         }
 
         public static string ProductVersion
@@ -98,20 +97,20 @@ namespace ThirdRailsCore.Helpers
             else
                 val = 7000;
 
-            using (RegistryKey Key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", RegistryKeyPermissionCheck.ReadWriteSubTree))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
                 // Existing values are kept, so a mode set earlier by the user or a previous run is
                 // never overwritten.
-                if (Key.GetValue(Process.GetCurrentProcess().ProcessName + ".exe") == null)
-                    Key.SetValue(Process.GetCurrentProcess().ProcessName + ".exe", val, RegistryValueKind.DWord);
+                if (key.GetValue(Process.GetCurrentProcess().ProcessName + ".exe") == null)
+                    key.SetValue(Process.GetCurrentProcess().ProcessName + ".exe", val, RegistryValueKind.DWord);
             }
 
-            using (RegistryKey Key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_NINPUT_LEGACYMODE", RegistryKeyPermissionCheck.ReadWriteSubTree))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_NINPUT_LEGACYMODE", RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
                 // Value 0 turns off legacy input mode for the embedded browser, again only when
                 // not already set.
-                if (Key.GetValue(Process.GetCurrentProcess().ProcessName + ".exe") == null)
-                    Key.SetValue(Process.GetCurrentProcess().ProcessName + ".exe", 0, RegistryValueKind.DWord);
+                if (key.GetValue(Process.GetCurrentProcess().ProcessName + ".exe") == null)
+                    key.SetValue(Process.GetCurrentProcess().ProcessName + ".exe", 0, RegistryValueKind.DWord);
             }
         }
 
@@ -270,9 +269,9 @@ namespace ThirdRailsCore.Helpers
         /// </summary>
         public static string GetUniqueName(string viewId)
         {
-            var Md5Provider = MD5.Create();
+            var md5Provider = MD5.Create();
             var bytes = Encoding.UTF8.GetBytes(viewId);
-            var hash = Md5Provider.ComputeHash(bytes);
+            var hash = md5Provider.ComputeHash(bytes);
             return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
         }
     }

@@ -69,7 +69,7 @@ namespace ThirdRailsCore.Helpers
         /// </summary>
         static bool ValidateTime(string time)
         {
-            bool result = (time.Length == 5 && time.Contains(":") && time.ToArray()[2] == ':');
+            bool result = (time.Length == 5 && time.Contains(":") && time[2] == ':');
 
             if (result)
             {

@@ -36,18 +36,13 @@ namespace ThirdRailsLogbook.Classes
         {
             get
             {
-                string result = "0";
                 // Every member opens and closes its own database connection, so no handle is held
                 // between calls.
                 using (LiteDB.LiteDatabase db = new LiteDB.LiteDatabase(_fileName))
                 {
                     var activities = db.GetCollection<Activity>(_activityCollection);
-                    int count = activities.Count();
-
-                    result = count.ToString();
+                    return activities.Count().ToString();
                 }
-
-                return result;
             }
         }
 

@@ -311,7 +311,6 @@ namespace ThirdRailsCore.Classes.Zeus
 
         public WeatherState Update(Location location)
         {
-            var _ = false;
             return Update(location, out _);
         }
 
